@@ -1,0 +1,7 @@
+using System.Windows;
+namespace Poker_Server
+{
+    public partial class App : Application
+    {
+    }
+}
