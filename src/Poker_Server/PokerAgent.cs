@@ -7,27 +7,6 @@ using PokerClass;
 
 namespace Poker_Server
 {
-    public enum PlayerStatus
-    {
-        Arriving,
-        Host,
-        Spectator,
-        Player
-    }
-
-    public enum PlayerAction
-    {
-        Betting,
-        BetPlaced
-    }
-
-    public enum RoomStatus
-    {
-        Empty,
-        Waiting,
-        Playing
-    }
-
     public class PokerAgent<T> : Agent<T> where T : IShowable
     {
         public static RoomStatus _room = RoomStatus.Empty; // The game should start in Empty

@@ -17,4 +17,13 @@ namespace Poker_Server
     {
         Betting, BetPlaced
     }
+
+    /// <summary>
+    /// The first int32 of every message the server sends to a poker client.
+    /// </summary>
+    public enum ServerMessageHeader
+    {
+        GAME_STATE = 1, PREFLOP_CARDS, FLOP_CARDS, TURN_RIVER, CLIENT_BET, JACKPOT, WINNER, WIN_CARDS,
+        AVAILABLE_PLACES = 10, GET_BET, MONEY_UPDATE = 12, NEWCOMER
+    }
 }
