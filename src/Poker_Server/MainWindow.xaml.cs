@@ -16,7 +16,7 @@ namespace Poker_Server
         /// </summary>
         private int pokerPort = 5208; // Default listening port
         private int chatPort = 32377;
-        private IPAddress localAddr = IPAddress.Parse("203.0.113.208");
+        private IPAddress localAddr = IPAddress.Parse(Properties.Settings.Default.ListenAddress);
 
         public Window1()
         {
