@@ -65,18 +65,23 @@ namespace MyTcp
                 Array.Clear(_responseBuffer, 0, _responseBuffer.Length);
         }
         /// <summary>
-        /// Sends, then blocks the calling thread until Process is called for the next received
-        /// data, which sets _waitAck.
+        /// Sends, then blocks the calling thread until Process has handled the next received data
+        /// and set _waitAck. _waitAck is reset before the send, under the lock that Process holds,
+        /// so a reply that arrives at once still releases the wait.
         /// </summary>
         public void SendWait(byte[] bytes)
         {
-            if (_responseBuffer != null)
-                Array.Clear(_responseBuffer, 0, _responseBuffer.Length);
-            // A fresh array sized to the message each time, so a shorter reply never carries bytes
-            // from an earlier one.
-            _responseBuffer = new byte[bytes.Length];
-            Buffer.BlockCopy(bytes, 0, _responseBuffer, 0, bytes.Length);
-            Send();
+            lock (this)
+            {
+                if (_responseBuffer != null)
+                    Array.Clear(_responseBuffer, 0, _responseBuffer.Length);
+                // A fresh array sized to the message each time, so a shorter reply never carries bytes
+                // from an earlier one.
+                _responseBuffer = new byte[bytes.Length];
+                Buffer.BlockCopy(bytes, 0, _responseBuffer, 0, bytes.Length);
+                _waitAck.Reset();
+                Send();
+            }
             Wait();
         }
         public void Send(byte[] bytes)
@@ -88,12 +93,11 @@ namespace MyTcp
             Send();
         }
         /// <summary>
-        /// Reset then WaitOne: returns only after a later Set, so a Set from an earlier receive
-        /// does not release this wait.
+        /// WaitOne after SendWait's Reset: returns only after a later Set, so a Set from an earlier
+        /// receive does not release this wait.
         /// </summary>
         public void Wait()
         {
-            _waitAck.Reset();
             _waitAck.WaitOne();
         }
         public RequestStatus Status
@@ -168,13 +172,16 @@ namespace MyTcp
         {
         }
         /// <summary>
-        /// Signals _waitAck before handling, so a thread blocked in SendWait resumes as soon as any
-        /// data or a zero-length read arrives.
+        /// Signals _waitAck after handling, so a thread blocked in SendWait resumes once any data
+        /// or a zero-length read has been handled, and never sends again while it is.
         /// </summary>
         public void Process(int iRx)
         {
-            _waitAck.Set();
-            ProcessMain(iRx);
+            lock (this)
+            {
+                ProcessMain(iRx);
+                _waitAck.Set();
+            }
         }
         public virtual void ProcessMain(int iRx)
         {
