@@ -112,6 +112,9 @@ namespace MyTcp
                 // An inactive agent skips EndReceive and is processed with a zero byte count.
                 if(agent._active)
                     iRx = agent.AgentSocket.EndReceive(asyn);
+                // A closed connection reads zero bytes: the agent is no longer active.
+                if(iRx == 0)
+                    agent._active = false;
                 agent.Process(iRx);
 
                 // Another receive is posted only while the agent stays active, which ends the loop

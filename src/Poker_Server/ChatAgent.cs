@@ -41,8 +41,8 @@ namespace Poker_Server
                 foreach (ChatAgent<T> k in _listRef)
                 {
                     // The sender is skipped because the server already shows the message and the
-                    // sender has its own copy.
-                    if (k.AgentID != AgentID)
+                    // sender has its own copy; agents that left are skipped too.
+                    if (k.AgentID != AgentID && k._active)
                         k.Send(Encoding.Unicode.GetBytes(sSendMsg));
                 }
             }
