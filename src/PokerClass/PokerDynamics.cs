@@ -810,6 +810,8 @@ namespace PokerClass
         // Client N     | 1 :: 4 + 4
         public void UpdateBalance()
         {
+            // Every seated agent, a newcomer too; the field counts only those dealt in.
+            int numberOfPlayers = backupArr.Count(agent => agent != null);
             byte[] BalanceUpdate = new byte[8 + (8 * numberOfPlayers)];
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.MONEY_UPDATE), 0, BalanceUpdate,
@@ -858,6 +860,8 @@ namespace PokerClass
             }
 
             // ::: NEWCOMER :::
+            // Every seated agent, the newcomer too; the field counts only those dealt in.
+            int numberOfPlayers = backupArr.Count(agent => agent != null);
             byte[] NewcomerUpdate = new byte[8 + (8 * numberOfPlayers) + 4 + (8 * NumberOfInTableCards)];
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.NEWCOMER), 0, NewcomerUpdate,
@@ -889,7 +893,8 @@ namespace PokerClass
                 Buffer.BlockCopy(BitConverter.GetBytes((int)board[i].RankInt()), 0, NewcomerUpdate, 16 + (8 * numberOfPlayers) + (8 * i), 4);
             }
 
-            backupArr[seat].SendWait(NewcomerUpdate);
+            // Sent without waiting: this runs on the newcomer's own receive thread.
+            backupArr[seat].Send(NewcomerUpdate);
         }
     }
 }

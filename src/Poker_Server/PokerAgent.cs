@@ -73,7 +73,7 @@ namespace Poker_Server
                         case (PlayerStatus.Spectator):
                             ChooseSeat();
 
-                            if (_playerArr[_seat] != null)
+                            if (_playerArr[_seat] == this)
                                 _table.UpdateNewcomer(_seat);
                             break;
                     }

@@ -131,6 +131,11 @@ namespace Poker_Server.Tests
         }
 
         /// <summary>
+        /// Called with the messages so far before each reply.
+        /// </summary>
+        public Action<List<int[]>> BeforeReply = got => { };
+
+        /// <summary>
         /// Answers every message at once until GAME_STATE END: GET_BET with the next scripted bet,
         /// or a call of the round's highest bet when the script is spent; anything else with 0.
         /// </summary>
@@ -148,6 +153,7 @@ namespace Poker_Server.Tests
                     current = 0;
                 if (h == ServerMessageHeader.CLIENT_BET)
                     current = Math.Max(current, m[2]);
+                BeforeReply(got);
                 Send(h != ServerMessageHeader.GET_BET ? 0 : script.Count > 0 ? script.Dequeue() : current);
                 if (h == ServerMessageHeader.GAME_STATE && m[1] == 10)
                     return got;

@@ -11,11 +11,12 @@ namespace Poker_Server.Tests
     public class StartLog : Log { }
     public class ShowdownLog : Log { }
     public class FoldLog : Log { }
+    public class NewcomerLog : Log { }
 
     public class TableTests
     {
         const int GAME_STATE = 1, PREFLOP_CARDS = 2, FLOP_CARDS = 3, TURN_RIVER = 4, CLIENT_BET = 5, JACKPOT = 6,
-            WINNER = 7, WIN_CARDS = 8, GET_BET = 11, MONEY_UPDATE = 12;
+            WINNER = 7, WIN_CARDS = 8, GET_BET = 11, MONEY_UPDATE = 12, NEWCOMER = 13;
 
         // The host at seat 0, as a client of a new server.
         internal static Client Host<L>(out int port) where L : Log, new()
@@ -134,6 +135,47 @@ namespace Poker_Server.Tests
             Assert.DoesNotContain(a, m => m[0] == FLOP_CARDS || m[0] == WIN_CARDS);
             Assert.Equal(new[] { MONEY_UPDATE, 2, 0, 1010, 3, 990 }, a.Last(m => m[0] == MONEY_UPDATE));
             Assert.Equal(new[] { GAME_STATE, 10 }, a.Last());
+        }
+
+        [Fact]
+        public void SpectatorWhoSitsDuringAHandFollowsItAndPlaysTheNext()
+        {
+            Client host = Host<NewcomerLog>(out int port);
+            Client b = Sit<NewcomerLog>(port, 3);
+            Client d = new Client(port);
+            int[] newcomer = null;
+            Task<List<int[]>> dPlays = null;
+            // D sits at seat 7 while B is asked for a bet on the flop.
+            b.BeforeReply = seen =>
+            {
+                if (newcomer == null && seen.Last()[0] == GET_BET && seen.Any(m => m[0] == GAME_STATE && m[1] == 4))
+                {
+                    d.Send(0);
+                    Assert.Equal(new[] { 10, 7, 1, 2, 4, 5, 6, 7, 8 }, d.Next());
+                    d.Send(3);
+                    d.ReadUntil("The seat is occupied");
+                    d.Send(7);
+                    newcomer = d.Next();
+                    dPlays = Task.Run(() => d.Play());
+                }
+            };
+            host.SendByte(1);
+            List<int[]>[] got = PlayHand(host, new int[0], b, new int[0]);
+            List<int[]> a = got[0];
+            Assert.DoesNotContain(got[1], m => m[0] == NEWCOMER);
+
+            Assert.Equal(new[] { NEWCOMER, 3, 0, 980, 3, 980, 7, 1000, 3 }.Concat(Only(a, FLOP_CARDS).Skip(1)), newcomer);
+            Assert.True(dPlays.Wait(10000));
+            // D gets all that followed, from B's check on.
+            Assert.Equal(a.SkipWhile(m => m[0] != GAME_STATE || m[1] != 4).Skip(1).Where(m => m[0] != GET_BET), dPlays.Result);
+            Assert.Equal(new[] { 0, 3, 7 }, a.Last(m => m[0] == MONEY_UPDATE).Where((v, i) => i >= 2 && i % 2 == 0));
+
+            Net.Until(() => PokerAgent<NewcomerLog>._room == RoomStatus.Waiting);
+            host.SendByte(1);
+            dPlays = Task.Run(() => d.Play());
+            PlayHand(host, new int[0], b, new int[0]);
+            Assert.True(dPlays.Wait(10000));
+            Assert.Single(dPlays.Result, m => m[0] == PREFLOP_CARDS);
         }
     }
 }
