@@ -157,16 +157,14 @@ namespace MyTcp
             set { _id = value; }
         }
         /// <summary>
-        /// Returns zero for equal IDs and otherwise the absolute difference, so the result is never
-        /// negative.
+        /// Returns zero for equal IDs, and otherwise a negative number when this agent's ID is the
+        /// lower, so that it orders first.
         /// </summary>
         public int CompareTo(Agent<T> rhs)
         {
             if (AgentID == rhs.AgentID)
                 return 0;
-            if (AgentID > rhs.AgentID)
-                return AgentID - rhs.AgentID;
-            return rhs.AgentID - AgentID;
+            return AgentID - rhs.AgentID;
         }
         public virtual void HandleDisconnection(SocketException se)
         {

@@ -130,7 +130,7 @@ namespace PokerClass {
             for(int i=rankCounts.Length-1; i>=0; --i) {
                 if(rankCounts[i] > 0) {
                     if(++inarow == 5) {
-                        straightHighCard = i+5;
+                        straightHighCard = i+4;
                         containsStraight = true;
                         return;
                     }
@@ -167,7 +167,7 @@ namespace PokerClass {
             for(int i=flushRanks.Length-1; i>=0; --i) {
                 if(flushRanks[i]) {
                     if(++inarow == 5) {
-                        straightHighCard = i+5;
+                        straightHighCard = i+4;
                         containsStraightFlush = true;
                         return;
                     }

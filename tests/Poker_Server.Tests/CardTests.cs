@@ -30,7 +30,7 @@ namespace Poker_Server.Tests
         }
 
         [Fact]
-        public void GivesRanksFlushRanksAndKickers()
+        public void GivesRanksStraightTopFlushRanksAndKickers()
         {
             HandAnalysis twoPair = new HandAnalysis(Hand("9c 9d Kh Ks 2d 4c 7s"));
             Assert.Equal((int)Card.Rank.KING, twoPair.mostFrequentRank);
@@ -39,6 +39,10 @@ namespace Poker_Server.Tests
 
             HandAnalysis pair = new HandAnalysis(Hand("9c 9d Kh Js 2d 4c 7s"));
             Assert.Equal(new[] { 11, 9, 5 }, pair.kickers);
+
+            Assert.Equal((int)Card.Rank.ACE, new HandAnalysis(Hand("Ah Kd Qc Js Th 3c 2d")).straightHighCard);
+            Assert.Equal((int)Card.Rank.FIVE, new HandAnalysis(Hand("5h 4d 3c 2s Ah 9c Jd")).straightHighCard);
+            Assert.Equal((int)Card.Rank.NINE, new HandAnalysis(Hand("9h 8h 7h 6h 5h Ac Kd")).straightHighCard);
 
             HandAnalysis flush = new HandAnalysis(Hand("Ah 9h 7h 4h 2h Kc Qd"));
             Assert.Equal(new[] { 0, 2, 5, 7, 12 }, Enumerable.Range(0, 13).Where(r => flush.flushRanks[r]));
