@@ -9,10 +9,7 @@ namespace Poker_Server.Tests
         [Fact]
         public void FirstClientHostsAndSpectatorsChooseEmptySeats()
         {
-            Net.Serve<LobbyLog, PokerAgent<LobbyLog>>(new LobbyLog(), out int port);
-            Client host = new Client(port);
-            host.Send(0);
-            Net.Until(() => PokerAgent<LobbyLog>._room == RoomStatus.Waiting);
+            TableTests.Host<LobbyLog>(out int port);
             Assert.NotNull(PokerAgent<LobbyLog>._playerArr[0]);
 
             Client b = new Client(port);
