@@ -37,8 +37,8 @@ namespace MyTcp
             worker.Start();
         }
         /// <summary>
-        /// Runs on the worker thread; a bind or listen failure is swallowed, so that server then
-        /// accepts nothing.
+        /// Runs on the worker thread; a bind or listen failure is shown in the log, as that server
+        /// then accepts nothing.
         /// </summary>
         public void WaitForConnection()
         {
@@ -51,8 +51,9 @@ namespace MyTcp
                 mainSocket.Listen(100);
                 mainSocket.BeginAccept(new AsyncCallback(OnClientConnect), null);
             }
-            catch(SocketException)
+            catch(SocketException se)
             {
+                _refT.ShowMessage("The server on port " + port + " cannot listen: " + se.Message);
             }
         }
         public void OnClientConnect(IAsyncResult asyn)
@@ -73,8 +74,8 @@ namespace MyTcp
                 _numAgent++;
                 agent.AgentID = _numAgent;
                 agentList.Add(agent);
-                // Re-arms accept only on success; after an exception in this block no further
-                // connections are accepted.
+                // Re-arms accept; a connection that fails during accept re-arms it in the catch
+                // below, so the next ones are still accepted.
                 mainSocket.BeginAccept(new AsyncCallback(OnClientConnect), null);
             }
             catch (ObjectDisposedException)
@@ -83,6 +84,7 @@ namespace MyTcp
             }
             catch (SocketException)
             {
+                mainSocket.BeginAccept(new AsyncCallback(OnClientConnect), null);
             }
         }
         public void WaitForData(Agent<T> agent)
