@@ -11,7 +11,7 @@ namespace Poker_Server
     {
         public static RoomStatus _room = RoomStatus.Empty; // The game should start in Empty
         public static PokerDynamics<T> _table;
-        public static PokerAgent<T>[] _playerArr = new PokerAgent<T>[9];
+        public static PokerAgent<T>[] _playerArr = new PokerAgent<T>[9]; // Also locked while a client takes the host's place or a seat
         public static List<Agent<T>> _onlineList; // Contains all the agents created by the Server
 
         // The start position where dealer button starts at
@@ -48,13 +48,15 @@ namespace Poker_Server
                     switch (_status)
                     {
                         case (PlayerStatus.Arriving):
-                            Arrival();
+                            lock (_playerArr)
+                                Arrival();
                             break;
                         case (PlayerStatus.Host):
                             HostWaiting();
                             break;
                         case (PlayerStatus.Spectator):
-                            ChooseSeat();
+                            lock (_playerArr)
+                                ChooseSeat();
                             break;
                         case (PlayerStatus.Player):
                             PlayerWaiting();
@@ -68,10 +70,12 @@ namespace Poker_Server
                     switch (_status)
                     {
                         case (PlayerStatus.Arriving):
-                            Arrival();
+                            lock (_playerArr)
+                                Arrival();
                             break;
                         case (PlayerStatus.Spectator):
-                            ChooseSeat();
+                            lock (_playerArr)
+                                ChooseSeat();
 
                             if (_playerArr[_seat] == this)
                                 _table.UpdateNewcomer(_seat);
