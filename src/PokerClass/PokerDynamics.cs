@@ -642,6 +642,11 @@ namespace PokerClass
                     backupArr[i]._balance += jackPot / activePlayers;
                 }
             }
+            // The odd chips of a split pot go to the first winner after the dealer button
+            int oddChipSeat = (dealerButton + 1) % 9;
+            while (players[oddChipSeat] == null)
+                oddChipSeat = (oddChipSeat + 1) % 9;
+            backupArr[oddChipSeat]._balance += jackPot % activePlayers;
 
             WinnerHole(winners, activePlayers, h.handType);
             // Update pot size and money
