@@ -67,12 +67,18 @@ namespace MyTcp
         /// <summary>
         /// Sends, then blocks the calling thread until Process has handled the next received data
         /// and set _waitAck. _waitAck is reset before the send, under the lock that Process holds,
-        /// so a reply that arrives at once still releases the wait.
+        /// so a reply that arrives at once still releases the wait. A client that has left sends no
+        /// reply: its agent handles an empty one at once, as Process does when the connection closes.
         /// </summary>
         public void SendWait(byte[] bytes)
         {
             lock (this)
             {
+                if (!_active)
+                {
+                    ProcessMain(0);
+                    return;
+                }
                 if (_responseBuffer != null)
                     Array.Clear(_responseBuffer, 0, _responseBuffer.Length);
                 // A fresh array sized to the message each time, so a shorter reply never carries bytes

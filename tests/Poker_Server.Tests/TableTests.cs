@@ -12,6 +12,7 @@ namespace Poker_Server.Tests
     public class ShowdownLog : Log { }
     public class FoldLog : Log { }
     public class NewcomerLog : Log { }
+    public class LeaveLog : Log { }
 
     public class TableTests
     {
@@ -135,6 +136,20 @@ namespace Poker_Server.Tests
             Assert.DoesNotContain(a, m => m[0] == FLOP_CARDS || m[0] == WIN_CARDS);
             Assert.Equal(new[] { MONEY_UPDATE, 2, 0, 1010, 3, 990 }, a.Last(m => m[0] == MONEY_UPDATE));
             Assert.Equal(new[] { GAME_STATE, 10 }, a.Last());
+        }
+
+        [Fact]
+        public void PlayerWhoLeavesDuringAHandFoldsAndTheHandEnds()
+        {
+            Client host = Host<LeaveLog>(out int port);
+            Client b = Sit<LeaveLog>(port, 3);
+            // B leaves on GAME_STATE 1, before the blinds; it was to act first, facing the big blind.
+            b.BeforeReply = seen => { if (seen.Last()[0] == GAME_STATE && seen.Last()[1] == 1) b.Tcp.Close(); };
+            host.SendByte(1);
+            Task.Run(() => b.Play());
+            List<int[]> a = host.Play();
+            Assert.Equal(new[] { WINNER, 0 }, Only(a, WINNER));
+            Assert.Equal(new[] { MONEY_UPDATE, 2, 0, 1010, 3, 990 }, a.Last(m => m[0] == MONEY_UPDATE));
         }
 
         [Fact]
