@@ -689,8 +689,6 @@ namespace PokerClass
 
         public void SendAll(byte[] message)
         {
-            PokerAgent<T> toShow = getAliveAgent();
-
             foreach (PokerAgent<T> agent in backupArr)
             {
                 if (agent != null)
@@ -717,8 +715,8 @@ namespace PokerClass
 
             for (int i = 0; i < 3; i++)
             {
-                Buffer.BlockCopy(BitConverter.GetBytes((int)board[i].SuitInt()), 0, TableCards, 4 + (8 * i), 4);
-                Buffer.BlockCopy(BitConverter.GetBytes((int)board[i].RankInt()), 0, TableCards, 8 + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(board[i].SuitInt()), 0, TableCards, 4 + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(board[i].RankInt()), 0, TableCards, 8 + (8 * i), 4);
             }
 
             SendAll(TableCards);
@@ -731,8 +729,8 @@ namespace PokerClass
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.TURN_RIVER), 0, TableCards, 0, 4);
 
-            Buffer.BlockCopy(BitConverter.GetBytes((int)board[card].SuitInt()), 0, TableCards, 4, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)board[card].RankInt()), 0, TableCards, 8, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(board[card].SuitInt()), 0, TableCards, 4, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(board[card].RankInt()), 0, TableCards, 8, 4);
 
             SendAll(TableCards);
         }
@@ -746,8 +744,8 @@ namespace PokerClass
 
             for (int i = 0; i < 2; i++)
             {
-                Buffer.BlockCopy(BitConverter.GetBytes((int)hole[seat][i].SuitInt()), 0, PlayerHole, 4 + (8 * i), 4);
-                Buffer.BlockCopy(BitConverter.GetBytes((int)hole[seat][i].RankInt()), 0, PlayerHole, 8 + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(hole[seat][i].SuitInt()), 0, PlayerHole, 4 + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(hole[seat][i].RankInt()), 0, PlayerHole, 8 + (8 * i), 4);
             }
 
             players[seat].SendWait(PlayerHole);
@@ -759,7 +757,7 @@ namespace PokerClass
             byte[] PlayerHole = new byte[12 + (20 * num)];
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.WIN_CARDS), 0, PlayerHole, 0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)num), 0, PlayerHole, 4, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(num), 0, PlayerHole, 4, 4);
             Buffer.BlockCopy(BitConverter.GetBytes((int)htype), 0, PlayerHole, 8, 4);
 
             for(int i = 0; i < num; i++)
@@ -767,8 +765,8 @@ namespace PokerClass
                 for (int j = 0; j < 2; j++)
                 {
                     Buffer.BlockCopy(BitConverter.GetBytes(winners[i]), 0, PlayerHole, 12 + (20 * i), 4);
-                    Buffer.BlockCopy(BitConverter.GetBytes((int)hole[winners[i]][j].SuitInt()), 0, PlayerHole, 16 + (20*i)+ (8 * j), 4);
-                    Buffer.BlockCopy(BitConverter.GetBytes((int)hole[winners[i]][j].RankInt()), 0, PlayerHole, 20 + (20*i)+ (8 * j), 4);
+                    Buffer.BlockCopy(BitConverter.GetBytes(hole[winners[i]][j].SuitInt()), 0, PlayerHole, 16 + (20*i)+ (8 * j), 4);
+                    Buffer.BlockCopy(BitConverter.GetBytes(hole[winners[i]][j].RankInt()), 0, PlayerHole, 20 + (20*i)+ (8 * j), 4);
                 }
             }
             
@@ -780,9 +778,9 @@ namespace PokerClass
             byte[] ClientBet = new byte[(2 + 2) * 4];
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.CLIENT_BET), 0, ClientBet, 0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)seat), 0, ClientBet, 4, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)pot), 0, ClientBet, 8, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)currentMoney), 0, ClientBet, 12, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(seat), 0, ClientBet, 4, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(pot), 0, ClientBet, 8, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(currentMoney), 0, ClientBet, 12, 4);
 
             SendAll(ClientBet);
         }
@@ -792,7 +790,7 @@ namespace PokerClass
             byte[] Jackpot = new byte[8];
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.JACKPOT), 0, Jackpot, 0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)jackPot), 0, Jackpot, 4, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(jackPot), 0, Jackpot, 4, 4);
 
             SendAll(Jackpot);
         }
@@ -821,7 +819,7 @@ namespace PokerClass
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.MONEY_UPDATE), 0, BalanceUpdate,
                                                                                     0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)numberOfPlayers), 0, BalanceUpdate,
+            Buffer.BlockCopy(BitConverter.GetBytes(numberOfPlayers), 0, BalanceUpdate,
                                                                                 4, 4);
 
             int j = 0;
@@ -871,7 +869,7 @@ namespace PokerClass
 
             Buffer.BlockCopy(BitConverter.GetBytes((int)ServerMessageHeader.NEWCOMER), 0, NewcomerUpdate,
                                                                                     0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes((int)numberOfPlayers), 0, NewcomerUpdate,
+            Buffer.BlockCopy(BitConverter.GetBytes(numberOfPlayers), 0, NewcomerUpdate,
                                                                                 4, 4);
 
             // Update Balance
@@ -889,13 +887,13 @@ namespace PokerClass
             }
 
             // Update Card State
-            Buffer.BlockCopy(BitConverter.GetBytes((int)NumberOfInTableCards), 0, NewcomerUpdate, 8 + (8 * numberOfPlayers), 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(NumberOfInTableCards), 0, NewcomerUpdate, 8 + (8 * numberOfPlayers), 4);
 
             // In order to deliver cards on the spectator's side, they have to be dealt in the server
             for (int i = 0; i < NumberOfInTableCards; i++)
             {
-                Buffer.BlockCopy(BitConverter.GetBytes((int)board[i].SuitInt()), 0, NewcomerUpdate, 12 + (8 * numberOfPlayers) + (8 * i), 4);
-                Buffer.BlockCopy(BitConverter.GetBytes((int)board[i].RankInt()), 0, NewcomerUpdate, 16 + (8 * numberOfPlayers) + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(board[i].SuitInt()), 0, NewcomerUpdate, 12 + (8 * numberOfPlayers) + (8 * i), 4);
+                Buffer.BlockCopy(BitConverter.GetBytes(board[i].RankInt()), 0, NewcomerUpdate, 16 + (8 * numberOfPlayers) + (8 * i), 4);
             }
 
             // Sent without waiting: this runs on the newcomer's own receive thread.
