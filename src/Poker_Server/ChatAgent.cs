@@ -27,8 +27,7 @@ namespace Poker_Server
             {
                 // Both the login message and chat messages are decoded as UTF-16, so clients must
                 // send Unicode bytes.
-                string sLoginMsg = Encoding.Unicode.GetString(_dataBuffer, 0, iRx);
-                _nickname = sLoginMsg;
+                _nickname = Encoding.Unicode.GetString(_dataBuffer, 0, iRx);
                 ShowMessage(_nickname);
                 _status = ChatStatus.Ready;
             }

@@ -221,9 +221,8 @@ namespace Poker_Server
         public void HostWaiting()
         {
             byte StartGameFlag = _dataBuffer[0];
-            byte[] flag = new byte[1];
 
-            if (StartGameFlag == byte.Parse("1"))
+            if (StartGameFlag == 1)
             {
                 // Check if there are any spectators. Can't start with them
                 // Set current Agent instance (globally) to Playing Mode
