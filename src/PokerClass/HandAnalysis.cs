@@ -140,8 +140,8 @@ namespace PokerClass {
                 }
             }
             //Test for low straight.
-            if(inarow == 4 && rankCounts[12] > 0) {
-                straightHighCard = 3;
+            if(inarow == 4 && rankCounts[(int)Card.Rank.ACE] > 0) {
+                straightHighCard = (int)Card.Rank.FIVE;
                 containsStraight = true;
                 return;
             }
@@ -176,8 +176,8 @@ namespace PokerClass {
                     inarow = 0;
                 }
             }
-            if(inarow == 4 && flushRanks[12]) {
-                straightHighCard = 3;
+            if(inarow == 4 && flushRanks[(int)Card.Rank.ACE]) {
+                straightHighCard = (int)Card.Rank.FIVE;
                 containsStraightFlush = true;
             } else {
                 containsStraightFlush = false;

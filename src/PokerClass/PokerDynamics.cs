@@ -490,7 +490,7 @@ namespace PokerClass
             {
                 int flushRank = 0;
 
-                for (int i = 12; i >= 0; --i) // Start from the ace
+                for (int i = (int)Card.Rank.ACE; i >= 0; --i) // Start from the ace
                 {
                     // Both have higher Ace
                     if (h1.flushRanks[i] == true && h2.flushRanks[i] == true)
