@@ -97,7 +97,7 @@ namespace MyTcp
                     pfnWorkerCallBack = new AsyncCallback(OnDataReceived);
                 }
                 if(agent._active)
-                    agent.AgentSocket.BeginReceive(agent._dataBuffer, 0, 1024, SocketFlags.None, pfnWorkerCallBack, agent);
+                    agent.AgentSocket.BeginReceive(agent._dataBuffer, 0, agent._dataBuffer.Length, SocketFlags.None, pfnWorkerCallBack, agent);
             }
             catch(SocketException se)
             {
