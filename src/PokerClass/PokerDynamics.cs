@@ -575,17 +575,17 @@ namespace PokerClass
         }
 
         // Compare the kickers of both hands, the bigger kicker wins
-        public static int kickerTest(HandAnalysis seat0, HandAnalysis seat1)
+        public static int kickerTest(HandAnalysis h1, HandAnalysis h2)
         {
-            for (int i = 0; i < seat0.kickers.Length; i++)
+            for (int i = 0; i < h1.kickers.Length; i++)
             {
 
-                if (seat0.kickers[i] > seat1.kickers[i])
+                if (h1.kickers[i] > h2.kickers[i])
                 {
                     return 0;
                 }
 
-                if (seat0.kickers[i] < seat1.kickers[i])
+                if (h1.kickers[i] < h2.kickers[i])
                 {
                     return 1;
                 }
